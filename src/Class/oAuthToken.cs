@@ -1,0 +1,7 @@
+namespace socialMedia.Class
+{
+	public class oAuthToken
+	{
+		public string access_token { get; set; }
+	}
+}
