@@ -57,8 +57,7 @@ namespace socialMedia.Class
 				return "";
 			}
 
-			string accessToken = response.Data.access_token;
-			return accessToken;
+			return response.Data.access_token;
 		}
 
 		public void sendMessage(string message, string destination, string origin = "")
