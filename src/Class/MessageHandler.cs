@@ -62,7 +62,7 @@ namespace socialMedia.Class
 
 		public void sendMessage(string message, string destination, string origin = "")
 		{
-			string url = baseUrl + $"/messages";
+			string url = baseUrl + "/messages";
 			// An empty origin falls back to the configured default.
 			var messageObject = new { message = message, origin = origin == "" ? defaultOrigin : origin, destination = destination };
 			string serializedRequestBody = JsonConvert.SerializeObject(messageObject);
@@ -82,13 +82,13 @@ namespace socialMedia.Class
 			var request = new RestRequest(Method.POST);
 			request.AddHeader("authorization", $"Bearer {accessToken}");
 			request.AddHeader("content-type", "application/json");
-			request.AddParameter("application/json", $"{serializedRequestBody}", ParameterType.RequestBody);
+			request.AddParameter("application/json", serializedRequestBody, ParameterType.RequestBody);
 
 			IRestResponse response = client.Execute(request);
 			// Any status other than 200 is reported as a failure, including other 2xx codes.
 			if(response.StatusCode != HttpStatusCode.OK)
 			{
-				Console.WriteLine($"..... failed to send message.");
+				Console.WriteLine("..... failed to send message.");
 				Console.WriteLine($"..... Error: {response.ErrorMessage}");
 			}
 		}
